@@ -3,7 +3,6 @@ using Blazor.ManagedGraphics.Models.CanvasElements;
 using Blazor.ManagedGraphics.Models.CanvasElements.Utils;
 using Blazor.ManagedGraphics;
 using Microsoft.JSInterop;
-using Blazor.ManagedGraphics.Models.CanvasElements.CanvasElements;
 
 namespace com.evrivo.blazor.pdf.PdfJs
 {
