@@ -93,3 +93,66 @@ namespace com.evrivo.blazor.pdf.Tests
         }
     }
 }
+
+namespace com.evrivo.blazor.pdf.Tests
+{
+    public class PdfCanvasElementTests
+    {
+        /// <summary>
+        /// Hands out a new reference for each object that a call returns, and records the calls
+        /// and which references are disposed.
+        /// </summary>
+        private class FakeJs : Microsoft.JSInterop.IJSRuntime, Microsoft.JSInterop.IJSObjectReference
+        {
+            public readonly List<string> Calls;
+            public readonly List<FakeJs> References;
+            public bool Disposed;
+
+            public FakeJs(List<string>? calls = null, List<FakeJs>? references = null)
+            {
+                Calls = calls ?? new();
+                References = references ?? new();
+            }
+
+            public ValueTask<T> InvokeAsync<T>(string identifier, object?[]? args) => InvokeAsync<T>(identifier, default, args);
+
+            public ValueTask<T> GetValueAsync<T>(string identifier) => InvokeAsync<T>(identifier, default, null);
+
+            public ValueTask<T> InvokeAsync<T>(string identifier, CancellationToken cancellationToken, object?[]? args)
+            {
+                Calls.Add(identifier);
+                object? result = typeof(T) == typeof(bool) ? true : default(T);
+                if (typeof(T) == typeof(Microsoft.JSInterop.IJSObjectReference))
+                {
+                    var reference = new FakeJs(Calls, References);
+                    References.Add(reference);
+                    result = reference;
+                }
+                return ValueTask.FromResult((T)result!);
+            }
+
+            public ValueTask DisposeAsync()
+            {
+                Disposed = true;
+                return ValueTask.CompletedTask;
+            }
+        }
+
+        [Fact]
+        public async Task DisposeAsync_ReleasesThePageAndOnlyTheElementsOwnDocument()
+        {
+            var js = new FakeJs();
+            var shared = new PdfCanvasElement(new PdfJsDocument(js, "doc.pdf"));
+            await shared.LoadPage(1);
+            await shared.DisposeAsync();
+            Assert.Equal(new[] { false, false, true }, js.References.Select(r => r.Disposed));
+
+            js = new FakeJs();
+            var own = new PdfCanvasElement("doc.pdf", js);
+            await own.LoadPage(1);
+            await own.DisposeAsync();
+            Assert.All(js.References, r => Assert.True(r.Disposed));
+            Assert.Contains("destroy", js.Calls);
+        }
+    }
+}

@@ -10,9 +10,13 @@ namespace com.evrivo.blazor.pdf.PdfJs
     /// Draws one PDF page onto a managed canvas, caching the rendered page in an offscreen canvas
     /// element.
     /// </summary>
-    public class PdfCanvasElement : ICanvasElement
+    public class PdfCanvasElement : ICanvasElement, IAsyncDisposable
     {
         readonly PdfJsDocument _pdfJsDocument;
+        /// <summary>
+        /// Only a document built from a URI belongs to the element; a given one may be shared.
+        /// </summary>
+        readonly bool _ownsDocument = false;
         /// <summary>
         /// Set whenever scale or page changes, so the costly pdf.js render only runs then; plain
         /// moves just redraw the cached image.
@@ -44,6 +48,7 @@ namespace com.evrivo.blazor.pdf.PdfJs
         public PdfCanvasElement(string pdfUri, IJSRuntime js)
         {
             _pdfJsDocument = new PdfJsDocument(js, pdfUri);
+            _ownsDocument = true;
         }
 
         public PdfCanvasElement(PdfJsDocument pdfJsDocument)
@@ -112,7 +117,7 @@ namespace com.evrivo.blazor.pdf.PdfJs
             if (_autoScale)
             {
                 // Measured at scale 1 so the computed ratio applies directly as the scale.
-                var viewPort = await _currentPage.GetViewPort(1);
+                await using var viewPort = await _currentPage.GetViewPort(1);
                 Scale = CalculationsHelper.CalculateRationFromContainerDimensions(canvas.CurrentInternalHeight, canvas.CurrentInternalWidth, viewPort.Heigth, viewPort.Width);
                 LeftCorner.X = 0;                   
                 LeftCorner.Y = 0;
@@ -127,7 +132,7 @@ namespace com.evrivo.blazor.pdf.PdfJs
             // gives 300 by 400.
             if (_needToRenderCanvas) 
             {
-                var viewPort = await _currentPage.GetViewPort(Scale);
+                await using var viewPort = await _currentPage.GetViewPort(Scale);
                 Width = viewPort.Width;
                 Height = viewPort.Heigth;
                 await _currentPage.Render(_renderCanvas, Scale);
@@ -148,6 +153,26 @@ namespace com.evrivo.blazor.pdf.PdfJs
             }
             var l = LeftCorner;
             return x >= l.X && x <= l.X + Width && y >= l.Y && y <= l.Y + Height;
+        }
+
+        /// <summary>
+        /// Releases the current page and the offscreen canvas, and the document if it is the
+        /// element's own.
+        /// </summary>
+        public async ValueTask DisposeAsync()
+        {
+            if (_currentPage != null)
+            {
+                await _currentPage.DisposeAsync();
+            }
+            if (_renderCanvas != null)
+            {
+                await _renderCanvas.DisposeAsync();
+            }
+            if (_ownsDocument)
+            {
+                await _pdfJsDocument.DisposeAsync();
+            }
         }
     }
 }

@@ -7,7 +7,7 @@ namespace com.evrivo.blazor.pdf.PdfJs
     /// Wraps a pdf.js document; LoadDocument must complete before GetPage, which otherwise passes a
     /// null document reference.
     /// </summary>
-    public class PdfJsDocument
+    public class PdfJsDocument : IAsyncDisposable
     {
         public string PdfUrl { get; set; }
         internal readonly PdfJsInterop _pdfJsInterop;
@@ -43,6 +43,17 @@ namespace com.evrivo.blazor.pdf.PdfJs
             return new PdfjsPage(_js,jsPage, _pdfJsInterop,_domHelper);
         }
 
-        
+        /// <summary>
+        /// Destroys a loaded pdf.js document, then releases its reference and the interop module.
+        /// </summary>
+        public async ValueTask DisposeAsync()
+        {
+            if (IsLoaded)
+            {
+                await _jsDocument.InvokeVoidAsync("destroy");
+                await _jsDocument.DisposeAsync();
+            }
+            await _pdfJsInterop.DisposeAsync();
+        }
     }
 }

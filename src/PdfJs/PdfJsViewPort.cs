@@ -6,7 +6,7 @@ namespace com.evrivo.blazor.pdf.PdfJs
     /// <summary>
     /// Snapshot of a JS viewport's size; values change only when Update is called.
     /// </summary>
-    public class PdfJsViewPort
+    public class PdfJsViewPort : IAsyncDisposable
     {
         private readonly IJSObjectReference _jsViewPort;
         private readonly DomHelper _domHelper;
@@ -33,6 +33,11 @@ namespace com.evrivo.blazor.pdf.PdfJs
         {
             Width = await _domHelper.GetProperty<double>(_jsViewPort, "width");
             Heigth = await _domHelper.GetProperty<double>(_jsViewPort, "height");
+        }
+
+        public ValueTask DisposeAsync()
+        {
+            return _jsViewPort.DisposeAsync();
         }
     }
 }

@@ -4,7 +4,8 @@ using Microsoft.JSInterop;
 namespace com.evrivo.blazor.pdf.PdfJs
 {
     /// <summary>
-    /// Owns one JS page reference and releases it through the interop module on disposal.
+    /// Owns one JS page reference and releases it through the interop module, then the reference
+    /// itself, on disposal.
     /// </summary>
     public class PdfjsPage:IAsyncDisposable
     {
@@ -23,6 +24,7 @@ namespace com.evrivo.blazor.pdf.PdfJs
         public async ValueTask DisposeAsync()
         {
             await pdfJsInterop.Dispose(page);
+            await page.DisposeAsync();
         }
 
         
