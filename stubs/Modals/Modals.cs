@@ -6,10 +6,6 @@ namespace com.evrivo.lib.modals.Abstractions.Interfaces
     /// </summary>
     public interface IResultModal<T>
     {
-        T Result { get; }
-        bool ResultAvailable { get; }
-        Task<T> AwaitResult(bool forceShow = true, long Timeout = TimeSpan.TicksPerHour);
-        Task ResetResult();
     }
 }
 
