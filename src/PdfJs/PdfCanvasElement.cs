@@ -125,8 +125,7 @@ namespace com.evrivo.blazor.pdf.PdfJs
             }
             if (_renderCanvas is null)
             {
-                var elt = await _pdfJsDocument._domHelper.CreateElement("canvas");
-                _renderCanvas = elt;
+                _renderCanvas = await _pdfJsDocument._domHelper.CreateElement("canvas");
             }
             // Width and Height come from the scaled viewport, e.g. a 600 by 800 page at scale 0.5
             // gives 300 by 400.
@@ -151,8 +150,7 @@ namespace com.evrivo.blazor.pdf.PdfJs
             {
                 return false;
             }
-            var l = LeftCorner;
-            return x >= l.X && x <= l.X + Width && y >= l.Y && y <= l.Y + Height;
+            return x >= LeftCorner.X && x <= LeftCorner.X + Width && y >= LeftCorner.Y && y <= LeftCorner.Y + Height;
         }
 
         /// <summary>
